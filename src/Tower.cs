@@ -9,9 +9,8 @@ public class Tower : Building
     {
         // Records the tile because Build only sets parentTileCoords after this check passes.
         parentTileCoords = parentTileCoord;
-        // Requires a reachable tile, a population field of at least 10 and day 10 or later. The
-        // population field is not the live folks count.
-        return Game.game.CanGetThere(parentTileCoord) && Game.game.population >= 10 && Game.game.day >= 10;
+        // Requires a reachable tile, at least 10 living villagers and day 10 or later.
+        return Game.game.CanGetThere(parentTileCoord) && Game.game.folks.Count >= 10 && Game.game.day >= 10;
 
     }
 
