@@ -44,8 +44,9 @@ public static class Scene0
         MakeSource(farm.gameObject, Source.ResourceType.food, 1000, false);
         var bridge = MakeBuilding<Bridge>(prefabs, "Bridge", "Spans the sea between two shores.", Townfolk.Occupation.neet, 30, 10, 0, 0);
         bridge.reqTileType = MapTile.TileType.sea;
-        Object.DestroyImmediate(bridge.GetComponent<BoxCollider>());
-        Box(bridge.gameObject, new Vector3(6, 0.5f, 6), 0);
+        var deck = bridge.GetComponent<BoxCollider>();
+        deck.size = new Vector3(6, 0.5f, 6);
+        deck.center = new Vector3(0, -0.25f, 0);
         game.buildings = new[]
         {
             MakeBuilding<House>(prefabs, "House", "A home that brings two villagers.", Townfolk.Occupation.neet, 20, 0, 0, 0),
