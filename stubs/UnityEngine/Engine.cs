@@ -71,8 +71,7 @@ namespace UnityEngine
             foreach (var cam in Object.FindObjectsOfType<Camera>())
                 if (cam.enabled)
                     foreach (var b in cam.gameObject.components.OfType<MonoBehaviour>().ToArray())
-                        if (b.isActiveAndEnabled && Method(b.GetType(), "OnRenderImage") != null)
-                            Call(b, "OnRenderImage", cam.source, cam.target);
+                        if (b.isActiveAndEnabled) Call(b, "OnRenderImage", cam.source, cam.target);
             foreach (var d in doomed.ToArray())
                 if (d.due <= time + Epsilon) { doomed.Remove(d); DestroyNow(d.obj); }
             if (pendingScene >= 0)
