@@ -302,8 +302,7 @@ public class Game : MonoBehaviour
     void SpawnResources(Source source, MapTile.TileType type, int quantity)
     {
         // The upper bound is re-rolled every pass, so the count fluctuates rather than being fixed
-        // at quantity±2. If no empty tile of the type remains, tiles is empty and indexing it
-        // throws.
+        // at quantity±2. Spawning stops once no empty tile of the type remains.
         for (int resources = 0; resources < Random.Range(quantity - 2, quantity + 2); resources++)
         {
             List<MapTile> tiles = new List<MapTile>();
@@ -315,6 +314,7 @@ public class Game : MonoBehaviour
                     tiles.Add(t);
                 }
             }
+            if (tiles.Count == 0) break;
             //GET RANDOM ELEMENT FROM THE LIST OF APPROPRIATE TILE TYPE
             MapTile spawnTile = tiles[Random.Range(0, tiles.Count)];
             //SPAWN ONE RANDOM 
@@ -446,10 +446,7 @@ public class Game : MonoBehaviour
 
         if (t.tileType == b.reqTileType && t.isEmpty)
         {
-            // The requirement check uses selectedBuilding rather than b. When b is not the
-            // selected building, as with the tower built at start-up, the cost and surroundings of
-            // the selected entry are checked instead.
-            if (MeetsRequirements(selectedBuilding, t.tileCoord))
+            if (MeetsRequirements(b, t.tileCoord))
             {
                 Building temp = Instantiate(b, t.transform.position + Vector3.up * tileSizeMultiplier * 2, Quaternion.identity);
                 t.isEmpty = false;
@@ -500,22 +497,22 @@ public class Game : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns TRUE if then given buildingID meets the level of resources required and is being constructed in a place that makes sense.
+    /// Returns TRUE if then given building meets the level of resources required and is being constructed in a place that makes sense.
     /// Example: A house must be built facing another house, this method ensures that. 
     /// </summary>
-    /// <param name="buildingID"></param>
+    /// <param name="building"></param>
     /// <param name="tile"></param>
     /// <returns></returns>
-    private bool MeetsRequirements(int buildingID, Vector2Int tile)
+    private bool MeetsRequirements(Building building, Vector2Int tile)
     {
         if (
-            stockedResources.resources[0].value >= buildings[buildingID].requiredResources.resources[0].value &&
-            stockedResources.resources[1].value >= buildings[buildingID].requiredResources.resources[1].value &&
-            stockedResources.resources[2].value >= buildings[buildingID].requiredResources.resources[2].value &&
-            stockedResources.resources[3].value >= buildings[buildingID].requiredResources.resources[3].value)
+            stockedResources.resources[0].value >= building.requiredResources.resources[0].value &&
+            stockedResources.resources[1].value >= building.requiredResources.resources[1].value &&
+            stockedResources.resources[2].value >= building.requiredResources.resources[2].value &&
+            stockedResources.resources[3].value >= building.requiredResources.resources[3].value)
         {
             // Resources are checked first, then the building's own placement rule.
-            if (buildings[buildingID].CheckSurroundings(tile))
+            if (building.CheckSurroundings(tile))
             {
                 return true;
             }

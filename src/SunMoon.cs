@@ -12,8 +12,7 @@ public class SunMoon : MonoBehaviour
 	
 	// Update is called once per frame
 	void Update () {
-        // Rotation is applied per frame rather than scaled by time, so the speed depends on frame
-        // rate.
-        transform.Rotate(Vector3.up * roatationSpeed);
+        // Scaled by the frame's time, so the speed is degrees a second whatever the frame rate.
+        transform.Rotate(Vector3.up * roatationSpeed * Time.deltaTime);
 	}
 }

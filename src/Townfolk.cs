@@ -309,8 +309,7 @@ public class Townfolk : MonoBehaviour
             Vector3 dest = hit.position;
             NavMeshPath p = new NavMeshPath();
             agent.CalculatePath(hit.position, p);
-            // Retries random points around the workplace until one is reachable. If none can be
-            // reached, this loop never yields and freezes the game.
+            // Retries random points around the workplace, one a frame, until one is reachable.
             while (p.status != NavMeshPathStatus.PathComplete)
             {
                 NavMesh.SamplePosition(workPlace.transform.position + Random.insideUnitSphere.normalized * 9, out hit, 10, NavMesh.AllAreas);
@@ -318,6 +317,7 @@ public class Townfolk : MonoBehaviour
                 p = new NavMeshPath();
                 agent.CalculatePath(hit.position, p);
                 dest = hit.position;
+                yield return null;
             }
 
 
@@ -392,8 +392,10 @@ public class Townfolk : MonoBehaviour
         Game.game.RemoveFolks(this);
         if (workPlace)
         {
-            // Frees the job so the next spawned villager can take it.
+            // Frees the job so the next spawned villager can take it, and leaves the workplace
+            // holding no callback of the dead villager.
             workPlace.worker = null;
+            workPlace.OnDismiss -= BackToNeetdom;
         }
         yield return new WaitForSeconds(2);
         transform.GetChild(0).gameObject.SetActive(false);

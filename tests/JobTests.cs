@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
@@ -36,6 +37,10 @@ public class JobTests
         Assert.Equal(3, G.folks.Count);
         foreach (var line in new[] { "Wood: 100", "Iron: 100", "Food: 100", "Gold: 100", "Day: Day 1", "Population: Population 3" })
             Assert.Contains(line, screen);
+        G.Restart();
+        host.Run(Host.Frame);
+        G.SelectBuilding(5); // the tower is selected while the new map is made
+        Assert.Equal("PT", Tile(host.Do("wait 1"), 3, 3));
     }
 
     [Fact]
@@ -57,6 +62,10 @@ public class JobTests
         Assert.Contains("Wood: 85", screen);
         Assert.Equal("PW", Tile(screen, 4, 3));
         Assert.Same(Object.FindObjectsOfType<Building>().Single(b => b.name.StartsWith("Woodcutter")), Folks(Townfolk.Occupation.woodcutter).Single().workPlace);
+        var stranded = Folks(Townfolk.Occupation.neet)[0];
+        stranded.transform.position = new Vector3(-18, 10, -18); // the lone mountain (0,0), cut off from the town
+        Assert.True(Task.Run(() => Play("click 5 3", "wait 1")).Wait(30000), "the game froze");
+        Assert.Equal(Townfolk.Occupation.woodcutter, stranded.occupation);
     }
 
     [Fact]
@@ -97,6 +106,12 @@ public class JobTests
         Assert.Equal(Townfolk.Occupation.neet, worker.occupation);
         Assert.Equal("PT", Tile(Play("click 3 3"), 3, 3));
         Assert.Contains("Destroy button: Destroy", host.Do("destroy"));
+        Play("click 4 3", "destroy");
+        var dying = Folks(Townfolk.Occupation.woodcutter).Single();
+        G.folks.Remove(dying);
+        dying.Die(); // as the famine does
+        Play("click 4 3", "wait 5");
+        Assert.Equal(G.folks.Count, Object.FindObjectsOfType<Townfolk>().Length);
     }
 
     [Fact]
@@ -241,7 +256,7 @@ public class JobTests
         var sun = Object.FindObjectsOfType<SunMoon>().Single().transform;
         float y = sun.eulerAngles.y;
         host.Do("wait 0.05");
-        Assert.Equal(y + 2, sun.eulerAngles.y, 3);
+        Assert.Equal(y + 2 * Host.Frame, sun.eulerAngles.y, 3);
     }
 
     [Fact]
