@@ -225,7 +225,7 @@ public class Game : MonoBehaviour
     {
         Townfolk newFolk = Instantiate(folk, pos + Random.insideUnitSphere, Quaternion.identity);
         folks.Add(newFolk);
-        OnFolksUpdate?.Invoke(); ;
+        OnFolksUpdate?.Invoke();
         var builds = FindObjectsOfType<Building>();
         foreach (Building b in builds)
         {
@@ -242,7 +242,7 @@ public class Game : MonoBehaviour
     public void RemoveFolks(Townfolk f)
     {
         folks.Remove(f);
-        OnFolksUpdate?.Invoke(); ;
+        OnFolksUpdate?.Invoke();
         if (folks.Count <= 0)
         {
             OnGameOver?.Invoke(false);
@@ -346,8 +346,8 @@ public class Game : MonoBehaviour
     void CheckWood()
     {
         woods = new List<Source>();
-        Source[] surces = FindObjectsOfType<Source>();
-        foreach (var s in surces)
+        Source[] sources = FindObjectsOfType<Source>();
+        foreach (var s in sources)
         {
             if (s.resType == Source.ResourceType.wood)
             {
