@@ -3,15 +3,15 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
 
+/// <summary>
+/// A villager who wanders while idle, or loops between workplace, nearest source and the spawn
+/// point when employed.
+/// </summary>
 [RequireComponent(typeof(NavMeshAgent))]
 public class Townfolk : MonoBehaviour
 {
     #region Variables
 
-    /// <summary>
-    /// A villager who wanders while idle, or loops between workplace, nearest source and the spawn
-    /// point when employed.
-    /// </summary>
     public NavMeshAgent agent;
     public Transform target;
     public Animator anim;
@@ -316,7 +316,6 @@ public class Townfolk : MonoBehaviour
                 dest = hit.position;
                 p = new NavMeshPath();
                 agent.CalculatePath(hit.position, p);
-                dest = hit.position;
                 yield return null;
             }
 
